@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// One class, so the tests share the engine's static scene one at a time
+public class GameTests {
+  static AudioClip Sine(float peak, float seconds, float silence = 0) {
+    float[] data = new float[(int)(44100*(seconds + silence))];
+    for (int i = 0; i < 44100*seconds; i++) data[i] = peak*(float)Math.Sin(2*Math.PI*440*i/44100);
+    AudioClip clip = AudioClip.Create("sine", data.Length, 1, 44100, false);
+    clip.SetData(data, 0);
+    return clip;
+  }
+  static void Run(int steps, params string[] keys) {
+    Input.keys = keys;
+    for (int i = 0; i < steps; i++) Engine.Step();
+  }
+  static T Controller<T>() { return GameObject.FindGameObjectWithTag("GameController").GetComponent<T>(); }
+
+  [Fact]
+  public void HoldingWRaisesTheShipAsItKeepsPaceWithTheCamera() {
+    GameObject ship = Program.BuildScene(Sine(0, 1));
+    Run(10, "w");
+    Assert.Equal(1, ship.transform.position.y, 3);
+    Assert.Equal(GameObject.FindGameObjectWithTag("MainCamera").transform.position.x, ship.transform.position.x, 3);
+  }
+
+  [Fact]
+  public void SteeringIntoAGeneratedWallEndsTheGame() {
+    GameObject ship = Program.BuildScene(Sine(0, 6));
+    TextWriter console = Console.Out;
+    StringWriter shown = new StringWriter();
+    Console.SetOut(shown);
+    Run(30, "s");
+    Run(250);
+    Console.SetOut(console);
+    Assert.Equal(0, Time.timeScale);
+    int score = Mathf.FloorToInt(Controller<GameController>().score);
+    Assert.Equal(11, score); // the ship meets the first generated floor 12.1 units on
+    Assert.Contains("Game over!\n\nScore: " + score, shown.ToString());
+  }
+
+  [Fact]
+  public void GameControllerMeasuresTheMusicAndScrolls() {
+    Program.BuildScene(Sine(0.5f, 1));
+    GameController controller = Controller<GameController>();
+    float[] silence = controller.GetAudioClipInfo();
+    Assert.True(silence[0] < -35);
+    Assert.Equal(0, silence[1]);
+    Run(10);
+    float[] info = controller.GetAudioClipInfo();
+    Assert.Equal(-9.03, info[0], 0.1);
+    Assert.Equal(326, info[1], 5.0);
+    Assert.Equal(controller.moveSpeed*0.2f, GameObject.FindGameObjectWithTag("MainCamera").transform.position.x, 3);
+    Assert.Equal(controller.moveSpeed*0.2f, controller.score, 3);
+  }
+}
