@@ -40,7 +40,7 @@ public class TerrainGen: MonoBehaviour {
         if (center <= -1) change = 1;
         // If the loudness is too low or the music stops, the level always goes towards the center
         else if (center >= 1) change = -1;
-        else change = center;
+        else change = -center;
       } else {
         // Maps an amplitude of 200..600 onto a shift of -1..1; for example 300 gives -0.5 and 500
         // gives 0.5. Amplitudes above 600 give shifts greater than 1.

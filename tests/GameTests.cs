@@ -18,6 +18,9 @@ public class GameTests {
     for (int i = 0; i < steps; i++) Engine.Step();
   }
   static T Controller<T>() { return GameObject.FindGameObjectWithTag("GameController").GetComponent<T>(); }
+  static Mesh Newest(int back) {
+    return GameObject.scene.Where(o => o.name.StartsWith("Plane")).Reverse().ElementAt(back).GetComponent<MeshFilter>().mesh;
+  }
 
   [Fact]
   public void HoldingWRaisesTheShipAsItKeepsPaceWithTheCamera() {
@@ -55,5 +58,23 @@ public class GameTests {
     Assert.Equal(326, info[1], 5.0);
     Assert.Equal(controller.moveSpeed*0.2f, GameObject.FindGameObjectWithTag("MainCamera").transform.position.x, 3);
     Assert.Equal(controller.moveSpeed*0.2f, controller.score, 3);
+  }
+
+  [Fact]
+  public void TerrainFollowsLoudMusicAndGoesBackToTheCenterInSilence() {
+    Program.BuildScene(Sine(0.8f, 1, 5));
+    Run(1);
+    // The first step hears the music's first 882 samples after 142 silent ones.
+    float amplitude = Controller<GameController>().GetAudioClipInfo()[1];
+    Assert.Equal((amplitude - 200)/200 - 1, Newest(1).vertices[2].y - Newest(1).vertices[3].y, 3);
+    Run(49);
+    Assert.Equal(4.5, Newest(0).vertices[1].y, 3);
+    Assert.Equal(-0.5, Newest(1).vertices[2].y, 3);
+    Run(100);
+    for (int i = 0; i < 100; i++) {
+      Run(1);
+      Assert.Equal(-2.5, Newest(1).vertices[2].y, 3);
+      Assert.Equal(2.5, Newest(0).vertices[1].y, 3);
+    }
   }
 }
