@@ -32,7 +32,7 @@ public class GameTests {
 
   [Fact]
   public void SteeringIntoAGeneratedWallEndsTheGame() {
-    GameObject ship = Program.BuildScene(Sine(0, 6));
+    Program.BuildScene(Sine(0, 6));
     TextWriter console = Console.Out;
     StringWriter shown = new StringWriter();
     Console.SetOut(shown);
