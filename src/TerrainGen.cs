@@ -150,6 +150,7 @@ public class TerrainGen: MonoBehaviour {
       trY = 2.5f;
     }
     GameObject plane = new GameObject("Plane"+terrainPieces);
+    plane.layer = 8;
     MeshFilter meshFilter = (MeshFilter)plane.AddComponent(typeof(MeshFilter));
     Mesh mesh = new Mesh();
     mesh.name = "ScriptedMesh";

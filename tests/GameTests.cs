@@ -30,18 +30,21 @@ public class GameTests {
     Assert.Equal(GameObject.FindGameObjectWithTag("MainCamera").transform.position.x, ship.transform.position.x, 3);
   }
 
-  [Fact]
-  public void SteeringIntoAGeneratedWallEndsTheGame() {
-    Program.BuildScene(Sine(0, 6));
+  [Theory]
+  [InlineData(0, 1)] // the floor built at the start
+  [InlineData(250, 16)] // a generated floor, past the first one's end at 12.1
+  public void SteeringIntoAWallEndsTheGame(int straight, int expectedScore) {
+    Program.BuildScene(Sine(0, 10));
     TextWriter console = Console.Out;
     StringWriter shown = new StringWriter();
     Console.SetOut(shown);
+    Run(straight);
     Run(30, "s");
-    Run(250);
+    Run(100);
     Console.SetOut(console);
     Assert.Equal(0, Time.timeScale);
     int score = Mathf.FloorToInt(Controller<GameController>().score);
-    Assert.Equal(11, score); // the ship meets the first generated floor 12.1 units on
+    Assert.Equal(expectedScore, score);
     Assert.Contains("Game over!\n\nScore: " + score, shown.ToString());
   }
 
