@@ -82,9 +82,17 @@ public class TerrainGen: MonoBehaviour {
     // two queues stay the same length.
     if (firstMeshX < camera.transform.position.x - 13) {
       firstMeshX += MESH_WIDTH;
-      Destroy(floor.Dequeue());
-      Destroy(ceiling.Dequeue());
+      DestroyTerrain(floor.Dequeue());
+      DestroyTerrain(ceiling.Dequeue());
     }
+  }
+  // The mesh, material and texture made here outlive their object unless destroyed with it
+  void DestroyTerrain(GameObject plane) {
+    Material material = plane.GetComponent<MeshRenderer>().material;
+    Destroy(material.mainTexture);
+    Destroy(material);
+    Destroy(plane.GetComponent<MeshFilter>().mesh);
+    Destroy(plane);
   }
   // Return the mesh
   GameObject CreateTerrain(float blY, float brY, float tlY, float trY) {

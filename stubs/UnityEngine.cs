@@ -61,7 +61,12 @@ namespace UnityEngine {
     }
   }
 
-  public class GameObject {
+  // Like the engine's own objects, each one is kept until it is destroyed
+  public class Object {
+    public static HashSet<Object> kept = new HashSet<Object>();
+    public Object() { kept.Add(this); }
+  }
+  public class GameObject : Object {
     public static List<GameObject> scene = new List<GameObject>();
     public string name, tag;
     public int layer;
@@ -93,7 +98,7 @@ namespace UnityEngine {
   }
   public class MonoBehaviour : Component {
     internal bool started;
-    public static void Destroy(GameObject o) { GameObject.scene.Remove(o); }
+    public static void Destroy(Object o) { Object.kept.Remove(o); GameObject.scene.Remove(o as GameObject); }
     // Scripts declare their messages as private methods, so they are found by name.
     internal void Send(string message, params object[] args) {
       GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
@@ -104,19 +109,19 @@ namespace UnityEngine {
     public string name;
     public static Shader Find(string name) { return new Shader {name = name}; }
   }
-  public class Texture2D {
+  public class Texture2D : Object {
     public int width, height;
     public Color[] pixels;
     public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width*height]; }
     public void SetPixel(int x, int y, Color color) { pixels[y*width + x] = color; }
     public void Apply() {} // nothing is uploaded, as nothing is drawn
   }
-  public class Material {
+  public class Material : Object {
     public Shader shader;
     public Texture2D mainTexture;
     public Color color;
   }
-  public class Mesh {
+  public class Mesh : Object {
     public string name;
     public Vector3[] vertices;
     public Vector2[] uv;

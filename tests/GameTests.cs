@@ -80,4 +80,15 @@ public class GameTests {
       Assert.Equal(2.5, Newest(0).vertices[1].y, 3);
     }
   }
+
+  [Fact]
+  public void TerrainLeftBehindIsDestroyedWithItsMeshMaterialAndTexture() {
+    Program.BuildScene(Sine(0, 10));
+    Run(1);
+    GameObject first = GameObject.scene.First(o => o.name.StartsWith("Plane"));
+    Material material = first.GetComponent<MeshRenderer>().material;
+    UnityEngine.Object[] parts = {first, first.GetComponent<MeshFilter>().mesh, material, material.mainTexture};
+    Run(430);
+    Assert.Empty(parts.Where(UnityEngine.Object.kept.Contains));
+  }
 }
