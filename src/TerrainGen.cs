@@ -33,7 +33,6 @@ public class TerrainGen: MonoBehaviour {
     // segment more than the ceiling.
     int meshAmount = Mathf.CeilToInt((camera.transform.position.x + 12.2f - lastMeshX) / MESH_WIDTH);
     for (int i = 0; i <= meshAmount; i++) {
-      float changeDiff = 0;
       float[] audioInfo = GetComponent<GameController>().GetAudioClipInfo();
       // audioInfo[1] is the amplitude, audioInfo[0] is the decibels
       if (audioInfo[1] < 200 || audioInfo[0] < -35) {
@@ -60,7 +59,6 @@ public class TerrainGen: MonoBehaviour {
         else {
           newCeiling -= DIFFICULTY_INCREMENT;
           newFloor += DIFFICULTY_INCREMENT;
-          changeDiff = DIFFICULTY_INCREMENT;
         }
       }
       // Add a new mesh to the end
@@ -73,10 +71,9 @@ public class TerrainGen: MonoBehaviour {
       // Also the center increases in independently of the difficulty to keep the spaceship from going outside the borders immediately when some
       // weird difficulty decrements happen to put the ship and the "center" outside the borders.
       center += change;
-      // changeDiff narrows the tunnel from the following segment onward, so the segment just added
-      // and the next one still meet.
-      lastFloorMeshY += change + changeDiff;
-      lastCeilingMeshY += change - changeDiff;
+      // The next segment starts where this one ends, narrowed or not, so the two meet.
+      lastFloorMeshY = newFloor;
+      lastCeilingMeshY = newCeiling;
     }
     // Removes at most one segment per step. Floor and ceiling are always dequeued together, so the
     // two queues stay the same length.
